@@ -368,6 +368,8 @@ public class GameLogic : MonoBehaviour
             }
         }
         
+        int numCellsCleared = numPointsCleared;
+
         // A drop that clears nothing breaks the combo.
         if(numPointsCleared == 0)
         {
@@ -397,9 +399,8 @@ public class GameLogic : MonoBehaviour
         {
             comboNum++;
 
-            // This is integer division, done after the bonus raised the count, so the popup
-            // position is only roughly the centre of the cleared cells.
-            Vector3 tmpPos = new Vector3((float)(tmpTotalX / numPointsCleared), (float)(tmpTotalY / numPointsCleared), 0);
+            // The popup sits at the centre of the cleared cells.
+            Vector3 tmpPos = new Vector3((float)tmpTotalX / numCellsCleared, (float)tmpTotalY / numCellsCleared, 0);
             score += numPointsCleared;
             UpdateScore(numPointsCleared, tmpPos);
             audioSource.clip = destroyClip;
