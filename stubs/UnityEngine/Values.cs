@@ -45,11 +45,6 @@ namespace UnityEngine
         {
             return new Vector3(a.x / d, a.y / d, a.z / d);
         }
-
-        public override string ToString()
-        {
-            return FormattableString.Invariant($"({x:0.00}, {y:0.00}, {z:0.00})");
-        }
     }
 
     public struct Vector2
