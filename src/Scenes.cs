@@ -79,19 +79,15 @@ public static class Scenes
             }
         }
         logic.Tetrominoes = tetrominoNames.Select(n => (GameObject)Resources.Load("Prefab/" + n)).ToArray();
-        logic.bornPos1 = new GameObject("BornPos1");
-        logic.bornPos1.transform.position = new Vector3(1, -3, 0);
-        logic.bornPos2 = new GameObject("BornPos2");
-        logic.bornPos2.transform.position = new Vector3(4, -3, 0);
-        logic.bornPos3 = new GameObject("BornPos3");
-        logic.bornPos3.transform.position = new Vector3(7, -3, 0);
+        logic.bornPos1 = Child<Transform>(null, "BornPos1", new Vector3(1, -3, 0)).gameObject;
+        logic.bornPos2 = Child<Transform>(null, "BornPos2", new Vector3(4, -3, 0)).gameObject;
+        logic.bornPos3 = Child<Transform>(null, "BornPos3", new Vector3(7, -3, 0)).gameObject;
         logic.canvasTransform = new GameObject("Canvas").transform;
         logic.scoreTxt = Child<Text>(logic.canvasTransform, "Score", Vector3.zero);
         logic.scoreTxt.text = "0";
         logic.maxScoreTxt = Child<Text>(logic.canvasTransform, "Best", Vector3.zero);
         Child<Button>(logic.canvasTransform, "Back", Vector3.zero).onClick.AddListener(logic.BackButtonOnClick);
-        logic.gameOverView = new GameObject("GameOver");
-        logic.gameOverView.transform.SetParent(logic.canvasTransform);
+        logic.gameOverView = Child<Transform>(logic.canvasTransform, "GameOver", Vector3.zero).gameObject;
         Child<Text>(logic.gameOverView.transform, "Game Over", Vector3.zero).text = "Game Over";
         Child<Button>(logic.gameOverView.transform, "NewGame", Vector3.zero).onClick.AddListener(logic.OnNewGameButtonClick);
         logic.negativeClip = new AudioClip { name = "Negative" };
