@@ -18,8 +18,7 @@ namespace UnityEngine
         {
             get
             {
-                return Engine.objects.Where(o => o.activeInHierarchy)
-                    .Select(o => o.GetComponent<Camera>()).FirstOrDefault(c => c != null && c.enabled);
+                return Engine.Active<Camera>().FirstOrDefault(c => c.enabled);
             }
         }
 
@@ -98,17 +97,14 @@ namespace UnityEngine
         /// </summary>
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction)
         {
-            foreach (GameObject candidate in Engine.objects.Where(o => o.activeInHierarchy).ToArray())
+            foreach (BoxCollider2D box in Engine.Active<BoxCollider2D>().Where(b => b.enabled))
             {
-                foreach (BoxCollider2D box in candidate.components.OfType<BoxCollider2D>().Where(b => b.enabled))
+                Vector3 centre = box.transform.position;
+                Vector3 scale = box.transform.lossyScale;
+                if (System.Math.Abs(origin.x - centre.x) <= box.size.x * scale.x / 2
+                    && System.Math.Abs(origin.y - centre.y) <= box.size.y * scale.y / 2)
                 {
-                    Vector3 centre = candidate.transform.position;
-                    Vector3 scale = candidate.transform.lossyScale;
-                    if (System.Math.Abs(origin.x - centre.x) <= box.size.x * scale.x / 2
-                        && System.Math.Abs(origin.y - centre.y) <= box.size.y * scale.y / 2)
-                    {
-                        return new RaycastHit2D { collider = box };
-                    }
+                    return new RaycastHit2D { collider = box };
                 }
             }
             return new RaycastHit2D();

@@ -157,11 +157,12 @@ namespace UnityEngine
             Camera eye = Camera.main;
             if (eye != null)
             {
-                Vector3 centre = eye.transform.position;
-                int left = (int)Math.Ceiling((centre.x - Camera.screenWidth / Camera.pixelsPerUnit / 2) * 2);
-                int right = (int)Math.Floor((centre.x + Camera.screenWidth / Camera.pixelsPerUnit / 2) * 2);
-                int bottom = (int)Math.Ceiling((centre.y - Camera.screenHeight / Camera.pixelsPerUnit / 2) * 2);
-                int top = (int)Math.Floor((centre.y + Camera.screenHeight / Camera.pixelsPerUnit / 2) * 2);
+                Vector3 low = eye.ScreenToWorldPoint(Vector3.zero);
+                Vector3 high = eye.ScreenToWorldPoint(new Vector3(Camera.screenWidth, Camera.screenHeight, 0f));
+                int left = (int)Math.Ceiling(low.x * 2);
+                int right = (int)Math.Floor(high.x * 2);
+                int bottom = (int)Math.Ceiling(low.y * 2);
+                int top = (int)Math.Floor(high.y * 2);
                 Dictionary<(int, int), SpriteRenderer> drawn = new Dictionary<(int, int), SpriteRenderer>();
                 foreach (SpriteRenderer sprite in Active<SpriteRenderer>())
                 {
@@ -265,7 +266,10 @@ namespace UnityEngine
             }
         }
 
-        static IEnumerable<T> Active<T>()
+        /// <summary>
+        /// The components of type T on the active objects of the scene, in scene order.
+        /// </summary>
+        internal static IEnumerable<T> Active<T>()
         {
             return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<T>());
         }
@@ -341,8 +345,7 @@ namespace UnityEngine
 
         static MonoBehaviour[] Scripts()
         {
-            return objects.Where(o => o.activeInHierarchy).SelectMany(o => o.components.OfType<MonoBehaviour>())
-                .Where(s => s.enabled).ToArray();
+            return Active<MonoBehaviour>().Where(s => s.enabled).ToArray();
         }
 
         /// <summary>
