@@ -111,6 +111,7 @@ public class GameLogic : MonoBehaviour
                     PlayerPrefs.SetInt(key, 0);
                 }
             }
+            PlayerPrefs.SetInt("score", 0);
             NewTetromino();
         }
         
@@ -402,6 +403,7 @@ public class GameLogic : MonoBehaviour
             // The popup sits at the centre of the cleared cells.
             Vector3 tmpPos = new Vector3((float)tmpTotalX / numCellsCleared, (float)tmpTotalY / numCellsCleared, 0);
             score += numPointsCleared;
+            PlayerPrefs.SetInt("score", score);
             UpdateScore(numPointsCleared, tmpPos);
             audioSource.clip = destroyClip;
             audioSource.Play();
@@ -802,6 +804,8 @@ public class GameLogic : MonoBehaviour
         }
         // Restored from its own key, not counted from the slots.
         leftElements = PlayerPrefs.GetInt("leftElements");
+        score = PlayerPrefs.GetInt("score");
+        scoreTxt.text = score.ToString();
     }
 
     public void BackButtonOnClick()

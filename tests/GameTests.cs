@@ -242,6 +242,10 @@ public class GameTests
         Assert.NotNull(Popup("+22"));
         Engine.Wait(0.5f);
         Assert.Null(Popup("+22"));
+        Engine.Click("Back");
+        Engine.Click("Continue");
+        Assert.Equal(22, Logic.score);
+        Assert.Contains("Score: 22", Engine.Screen());
     }
 
     [Fact]
@@ -288,6 +292,7 @@ public class GameTests
         Engine.Click("Back");
         Engine.Click("Continue");
         Assert.Equal(4, Placed());
+        Assert.Equal(0, Logic.score);
     }
 
     [Theory]
