@@ -144,7 +144,7 @@ public class GameLogic : MonoBehaviour
                 currentElement.GetComponent<Elements>().IntoMovingState();
                 // This compares rounded cell values, so the check below fires only when the piece
                 // moves to another cell.
-                lastMousePox = Camera.main.ScreenToWorldPoint(currentElement.transform.position);
+                lastMousePox = currentElement.transform.position;
             }
         }
 
@@ -161,7 +161,7 @@ public class GameLogic : MonoBehaviour
                 // The twinkle preview is recomputed only on a cell change, not on every frame.
                 if (tmpX != lastX || tmpY != lastY)
                 {
-                    lastMousePox = Camera.main.ScreenToWorldPoint(currentElement.transform.position);
+                    lastMousePox = currentElement.transform.position;
                     if (canPlace)
                     {
                         ReadyToDestroy();
