@@ -14,7 +14,7 @@ public class GameLogic : MonoBehaviour
     private static Color[,] gridOriColor = new Color[9, 9];
 
     private GameObject currentElement;
-    private Vector3 lastMousePox = new Vector3(0, 0, 0);
+    private Vector3 lastMousePox = Vector3.zero;
 
 
     // x,y:0-8
@@ -255,7 +255,7 @@ public class GameLogic : MonoBehaviour
                 currentElement.transform.position = initialPostion;
                 currentElement.GetComponent<Elements>().mState = ElementState.Burn;
                 currentElement.GetComponent<Elements>().OutOfMovingState();
-                currentElement.transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
+                currentElement.transform.localScale = scaleBorn;
                 currentElement = null;
                 audioSource.clip = negativeClip;
                 audioSource.Play();
@@ -673,8 +673,8 @@ public class GameLogic : MonoBehaviour
                                 float childY = newElements[i].transform.GetChild(t).position.y;
                                 // Pieces in their slots are at scale 0.6, so dividing the world
                                 // offsets by 0.6 gives whole cell steps from child 0.
-                                int differX = Mathf.RoundToInt((childX - childZeroX)/0.6f);
-                                int differY = Mathf.RoundToInt((childY - childZeroY)/0.6f);
+                                int differX = Mathf.RoundToInt((childX - childZeroX)/scaleBorn.x);
+                                int differY = Mathf.RoundToInt((childY - childZeroY)/scaleBorn.y);
 
                                 if (j + differX < 0 || j + differX > 8 || k + differY < 0 || k + differY > 8)
                                 {
