@@ -14,7 +14,7 @@ public class GameLogic : MonoBehaviour
     private static Color[,] gridOriColor = new Color[9, 9];
 
     private GameObject currentElement;
-    private Vector3 lastMousePox = Vector3.zero;
+    private Vector3 lastElementPos = Vector3.zero;
 
 
     // x,y:0-8
@@ -144,7 +144,7 @@ public class GameLogic : MonoBehaviour
                 currentElement.GetComponent<Elements>().IntoMovingState();
                 // This compares rounded cell values, so the check below fires only when the piece
                 // moves to another cell.
-                lastMousePox = currentElement.transform.position;
+                lastElementPos = currentElement.transform.position;
             }
         }
 
@@ -156,12 +156,12 @@ public class GameLogic : MonoBehaviour
                 canPlace = IsPlaceable();
                 int tmpX = Mathf.RoundToInt(currentElement.transform.position.x);
                 int tmpY = Mathf.RoundToInt(currentElement.transform.position.y);
-                int lastX = Mathf.RoundToInt(lastMousePox.x);
-                int lastY = Mathf.RoundToInt(lastMousePox.y);
+                int lastX = Mathf.RoundToInt(lastElementPos.x);
+                int lastY = Mathf.RoundToInt(lastElementPos.y);
                 // The twinkle preview is recomputed only on a cell change, not on every frame.
                 if (tmpX != lastX || tmpY != lastY)
                 {
-                    lastMousePox = currentElement.transform.position;
+                    lastElementPos = currentElement.transform.position;
                     if (canPlace)
                     {
                         ReadyToDestroy();
@@ -413,12 +413,12 @@ public class GameLogic : MonoBehaviour
 
     }
 
-    private void UpdateScore(int mScoreAdd, Vector3 posX)
+    private void UpdateScore(int mScoreAdd, Vector3 worldPos)
     {
         GameObject scoreText = (GameObject)Resources.Load("Prefab/testText");
         // The popup is a UI element, so the world position is turned into screen space before it
         // is parented to the canvas.
-        Vector3 tmpPos = Camera.main.WorldToScreenPoint(posX);
+        Vector3 tmpPos = Camera.main.WorldToScreenPoint(worldPos);
         GameObject tmp = Instantiate(scoreText, tmpPos, Quaternion.identity);
         tmp.transform.SetParent(canvasTransform.transform);
         tmp.GetComponent<Text>().text = "+" + mScoreAdd;
